@@ -121,8 +121,13 @@ public class NarrationSelection : MonoBehaviour
 
     public void OnStart(int index)
     {
-        // At most one tour instance exists at a time.
-        if (m_currentTour != null) Destroy(m_currentTour.gameObject);
+        // At most one tour instance exists at a time. It is disabled at once, so its OnDisable clears
+        // the old title before the new one is shown; Destroy itself waits for the end of the frame.
+        if (m_currentTour != null)
+        {
+            m_currentTour.gameObject.SetActive(false);
+            Destroy(m_currentTour.gameObject);
+        }
 
         // These fields are set on the prefab reference before Instantiate, so the new copy carries
         // them.

@@ -65,4 +65,34 @@ public class Jobs
         SceneManager.buildList.RemoveAt(1);
         Assert.Contains("no async...", Play("key Space\nframes 3"));
     }
+
+    [Fact]
+    public void J1_J2_AGamepadLoadsAndSelectsTheFirstTour()
+    {
+        Gamepad.current = new Gamepad { pressed = true };
+        Play("frames 14");
+        Assert.Equal(Find("Menu/Content/#0"), EventSystem.current.currentSelectedGameObject);
+        Assert.StartsWith("<b>Tour A</b>", Get<TMP_Text>("Menu/Canvas/Text").text);
+    }
+
+    [Fact]
+    public void J2_TheMenuPreviewsAndStartsTours()
+    {
+        Play(ToWorld + "call Menu/Content/#1 NarrationButton OnPointerEnter\naction ShowNarrations\nframes 1");
+        Assert.Equal(new[] { "Tour A", "Tour B" }, Find("Menu/Content").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+        Assert.Equal("<b>Tour B</b>\n\nA walk past 2 hotspots.", Get<TMP_Text>("Menu/Canvas/Text").text);
+        Assert.Equal("Tour B image", Get<Image>("Menu/Canvas/Image").sprite.name);
+        Assert.True(Find("Menu").activeSelf);
+        Assert.False(Get<ChangeCameraMode>("Player").enabled);
+
+        Play(Start, 1);
+        Assert.Same(Get<EndText>("MainUI/EndText"), Get<Tour>("Tour B(Clone)").m_EndText);
+        Assert.Equal((false, "Tour B", true), (Find("Menu").activeSelf, Get<TMP_Text>("MainUI/Title").text, Get<ChangeCameraMode>("Player").enabled));
+
+        Play("call Menu NarrationSelection ShowTours\n" + Start, 0);
+        Assert.Null(Find("Tour B(Clone)"));
+        Assert.Equal("Tour A", Get<TMP_Text>("MainUI/Title").text);
+        Play("call Menu NarrationSelection ShowTours\naction ShowNarrations\nframes 1");
+        Assert.False(Find("Menu").activeSelf);
+    }
 }
