@@ -95,4 +95,57 @@ public class Jobs
         Play("call Menu NarrationSelection ShowTours\naction ShowNarrations\nframes 1");
         Assert.False(Find("Menu").activeSelf);
     }
+
+    [Fact]
+    public void J3_AGuidedTourRunsFromTheEntranceToTheEnd()
+    {
+        Play(ToWorld + "call Menu/Content/#0 NarrationButton OnSelect\nframes 6");
+        var vignette = Get<Teleporter>("Tour A(Clone)").m_Vignette;
+        Assert.True(vignette.active && vignette.intensity.value > 0.3f);
+        var trail = Get<LineRenderer>("Path");
+        var noise = (Texture2D)trail.sharedMaterial.GetTexture("_NoiseMap");
+        var pixels = noise.GetPixels();
+        Play("frames 24");
+        Assert.False(vignette.active);
+        Assert.NotEqual(pixels, noise.GetPixels());
+        var player = Find("Player").transform;
+        Near(new Vector3(0, 0, 20), player.position);
+        Near(new Vector3(0, 1.15f, 30), trail.GetPosition(1));
+        Assert.Equal(new Color(1, 0.5f, 0), Get<Image>("Tour A(Clone)/Hotspot 2/HotspotCanvasVideo/Panel").color);
+        Assert.Equal(-0.2f, Find(Spot + "/HotspotCanvasText").transform.localPosition.z, 3);
+
+        var tour = Get<Tour>("Tour A(Clone)");
+        Play("hold Move 0 1\nframes 70");
+        Assert.Equal(1, tour.HotspotIndex);
+        Assert.True(Get<AudioSource>(Spot).isPlaying && Get<VideoPlayer>(Video).isPlaying);
+        Play("frames 50\nhold Move 0 0\ncall Player NavMeshAgent Warp 0,0,49\nframes 1\ncall Player NavMeshAgent Warp 0,0,20\nframes 1");
+        Assert.False(Get<AudioSource>(Spot).isPlaying);
+        Assert.Equal(1, tour.HotspotIndex);
+
+        Play("key Plus\nframes 1");
+        Near(new Vector3(0, 0, 35), player.position);
+        Near(Vector3.forward, player.forward);
+        Play("action ShowMap\nframes 1");
+        Assert.True(Find("MainUI/Map").activeSelf);
+        Play("action ShowMap\nframes 1");
+        Assert.False(Find("MainUI/Map").activeSelf);
+
+        var output = Play("hold Move 0 1\nframes 160\nhold Move 0 0");
+        Assert.Contains("Final Hotspot", output);
+        Assert.Contains("TOUR COMPLETE", output);
+        Assert.True(tour.IsComplete && Find("MainUI/EndText").activeSelf);
+        Play("frames 120");
+        Near(new Vector3(960, 540, 0), Find("MainUI/EndText").transform.position);
+
+        Play("call Tour A(Clone) GameObject SetActive false");
+        Assert.Equal((0, "", false), (trail.positionCount, Get<TMP_Text>("MainUI/Title").text, Find("MainUI/EndText").activeSelf));
+    }
+
+    [Fact]
+    public void J3_TourBStartsAtEntranceTwoWithNoMapToShow()
+    {
+        Play(ToWorld + Start + "action ShowMap\nframes 1", 1);
+        Near(new Vector3(40, 0, 20), Find("Player").transform.position);
+        Assert.False(Find("MainUI/Map").activeSelf);
+    }
 }
