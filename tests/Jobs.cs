@@ -148,4 +148,31 @@ public class Jobs
         Near(new Vector3(40, 0, 20), Find("Player").transform.position);
         Assert.False(Find("MainUI/Map").activeSelf);
     }
+
+    [Fact]
+    public void J4_HotspotMediaFollowsItsButtons()
+    {
+        Play(ToWorld + Start + "call {1} HotspotAudio Play\ncall {1} HotspotAudio TogglePlay", 0, Spot);
+        var audio = Get<AudioSource>(Spot);
+        Assert.False(audio.isPlaying);
+        Play("call {0} HotspotAudio TogglePlay\ncall {0} HotspotAudio Fwd\ncall {0} HotspotAudio Fwd\ncall {0} HotspotAudio Back", Spot);
+        Assert.Equal((true, 10f), (audio.isPlaying, audio.time));
+        Play("call {0} HotspotAudio Stop", Spot);
+        Assert.False(audio.isPlaying);
+
+        var player = Get<VideoPlayer>(Video);
+        var image = Get<RawImage>(Video);
+        Play("call {0} VideoControls Play", Video);
+        Assert.False(player.isPlaying);
+        Play("frames 1");
+        Assert.Equal((true, Color.white, player.texture), (player.isPlaying, image.color, image.texture));
+        Play("call {0} VideoControls TogglePlay", Video);
+        Assert.False(player.isPlaying);
+        Play("call {0} VideoControls TogglePlay\ncall {0} VideoControls Fwd\ncall {0} VideoControls Fwd\ncall {0} VideoControls Back", Video);
+        Assert.Equal((true, 10d), (player.isPlaying, player.time));
+        Play("call {0} VideoControls Stop", Video);
+        Assert.Equal((Color.black, (Texture)null), (image.color, image.texture));
+        Play("call {0} VideoControls TogglePlay\nframes 1", Video);
+        Assert.True(player.isPlaying);
+    }
 }
