@@ -175,4 +175,25 @@ public class Jobs
         Play("call {0} VideoControls TogglePlay\nframes 1", Video);
         Assert.True(player.isPlaying);
     }
+
+    [Fact]
+    public void J5_InteractingTeleportsFromThePadAndSkipsHotspots()
+    {
+        Play(ToWorld + "call Player NavMeshAgent Warp 0,0,3\ncall Player Transform LookAt 0,0,-8\naction Attack\nframes 20");
+        var player = Find("Player").transform;
+        Near(new Vector3(0, 0, 3), player.position);
+        Play("call Player Transform LookAt -15,0,3\naction Attack\nframes 20");
+        Near(new Vector3(0, 0, 3), player.position);
+        Play("call Player NavMeshAgent Warp 0,0,1\ncall Player Transform LookAt 0,0,-8\nset Pad SphereCollider isTrigger true\naction Attack\nframes 20");
+        Near(new Vector3(0, 0, 1), player.position);
+        Play("set Pad SphereCollider isTrigger false\naction Attack\nframes 20");
+        Near(new Vector3(40, 0, 20), player.position);
+        Near(new Vector3(-1, 0, 0), player.forward);
+
+        Play(Start + "call Player NavMeshAgent Warp 0,0,20\ncall Player Transform LookAt 5,0,20\naction Attack\nframes 1", 1);
+        var tour = Get<Tour>("Tour B(Clone)");
+        Assert.Equal(1, tour.HotspotIndex);
+        Assert.Contains("TOUR COMPLETE", Play("action Attack\nframes 1"));
+        Assert.True(tour.IsComplete && Find("MainUI/EndText").activeSelf);
+    }
 }
