@@ -26,6 +26,8 @@ public class RuntimeSettings : MonoBehaviour
         if (PlayerPrefs.HasKey(sInvertMouse)) m_InvertY = m_invertY = PlayerPrefs.GetInt(sInvertMouse) > 0;
         if (PlayerPrefs.HasKey(sMouseX)) m_MouseX = m_mouseX = PlayerPrefs.GetFloat(sMouseX);
         if (PlayerPrefs.HasKey(sMouseY)) m_MouseY = m_mouseY = PlayerPrefs.GetFloat(sMouseY);
+        // The camera starts with the restored values, before the dialog is ever opened.
+        m_CameraGroundMovement.UpdateSettings(this);
     }
 
     public void OnInvert(bool value)

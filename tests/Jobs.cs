@@ -196,4 +196,43 @@ public class Jobs
         Assert.Contains("TOUR COMPLETE", Play("action Attack\nframes 1"));
         Assert.True(tour.IsComplete && Find("MainUI/EndText").activeSelf);
     }
+
+    [Fact]
+    public void J6_SettingsApplyOrCancelAndAreKeptForTheNextRun()
+    {
+        Play(ToWorld + "hold Look 10 10\nhold Move 0 1\nframes 1\nhold Look 0 0\nhold Move 0 0");
+        var player = Find("Player").transform;
+        Near(Vector3.zero, player.position);
+        Near(Vector3.forward, player.forward);
+        Play(Start + "hold Look 10 10\nframes 1\nhold Look 0 0", 0);
+        var camera = Find("Player/Camera").transform;
+        Near(new Vector3(355, 5, 0), camera.eulerAngles);
+
+        const string Edit = "call Settings Toggleable Toggle\nset Player ChangeCameraMode enabled false\n" +
+            "call Player RuntimeSettings OnInvert true\ncall Player RuntimeSettings OnMouseX 0.9\ncall Player RuntimeSettings OnMouseY 0.2\n";
+        Play(Edit + "hold Move 0 1\nframes 1\nhold Move 0 0");
+        Near(new Vector3(0, 0, 20), player.position);
+        Assert.Equal(Find("Settings/Invert"), EventSystem.current.currentSelectedGameObject);
+        Play("call Settings SettingsDialog Cancel\nhold Look 10 10\nframes 1\nhold Look 0 0");
+        Near(new Vector3(350, 10, 0), camera.eulerAngles);
+        Play(Edit + "call Settings SettingsDialog Apply\nhold Look 10 10\nframes 1\nhold Look 0 0");
+        Near(new Vector3(352, 19, 0), camera.eulerAngles);
+        Assert.True(Get<ChangeCameraMode>("Player").enabled);
+
+        World.Setup();
+        Play(ToWorld + "call Settings Toggleable Toggle");
+        var movement = Get<CameraGroundMovement>("Player");
+        Assert.Equal((true, 0.9f, 0.2f), (movement.m_InvertY, movement.m_MouseX, movement.m_MouseY));
+        Assert.Equal((true, 0.9f, 0.2f), (Get<Toggle>("Settings/Invert").isOn, Get<Slider>("Settings/MouseX").value, Get<Slider>("Settings/MouseY").value));
+    }
+
+    [Fact]
+    public void J7_TheQuitDialogGivesFocusBackOrQuits()
+    {
+        Play(ToWorld + "call Settings Toggleable Toggle\ncall Settings SettingsDialog Cancel\ncall Quit GameObject SetActive true");
+        Assert.Equal(Find("Quit/Yes"), EventSystem.current.currentSelectedGameObject);
+        Play("call Quit QuitDialog Cancel");
+        Assert.Equal(Find("Settings/Invert"), EventSystem.current.currentSelectedGameObject);
+        Assert.EndsWith("quit\n", Play("call Quit GameObject SetActive true\ncall Quit QuitDialog Apply\nframes 1\nshow Player GameObject name"));
+    }
 }
