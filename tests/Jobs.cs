@@ -235,4 +235,26 @@ public class Jobs
         Assert.Equal(Find("Settings/Invert"), EventSystem.current.currentSelectedGameObject);
         Assert.EndsWith("quit\n", Play("call Quit GameObject SetActive true\ncall Quit QuitDialog Apply\nframes 1\nshow Player GameObject name"));
     }
+
+    [Fact]
+    public void J8_J9_J10_GazeTextLightWallAndSky()
+    {
+        Play(ToWorld + "call Player Transform LookAt -15,0,0\nframes 1");
+        var gaze = Get<Text>("MainUI/Gaze");
+        Assert.Equal("The Tower: placeholder for its poem.", gaze.text);
+        Assert.Contains("Cannot find building: Hall", Play("call Player Transform LookAt 15,0,0\nframes 1"));
+        Assert.Equal("", gaze.text);
+        Play("call Player Transform LookAt -15,0,0\nframes 1\ncall Player Transform LookAt 0,0,-1\nframes 1");
+        Assert.Equal("", gaze.text);
+
+        var wall = Get<Renderer>("LightWall");
+        Play("key L\nframes 1");
+        var emission = Color.white * Mathf.LinearToGammaSpace(4);
+        Assert.Equal((emission, emission), (wall.material.GetColor("_EmissionColor"), DynamicGI.emissive[wall]));
+
+        var sky = Find("Sky").transform;
+        var yaw = sky.eulerAngles.y;
+        Play("frames 60");
+        Assert.Equal(yaw + 1, sky.eulerAngles.y, 3);
+    }
 }
