@@ -257,4 +257,21 @@ public class Jobs
         Play("frames 60");
         Assert.Equal(yaw + 1, sky.eulerAngles.y, 3);
     }
+
+    [Fact]
+    public void J11_WalkersFollowTheirPaths()
+    {
+        var output = Play(ToWorld + "frames 200");
+        var walker = Find("Walker").transform;
+        Assert.Contains("Node: Node 0 (WELDAVIK.AI.AIPathNode)", output);
+        Assert.True(Vector3.Distance(new Vector3(-20, 0, -20), walker.position) < 2.5f, "at node 2");
+        Assert.Contains("Setting move to false...", output);
+        var stopped = Find("Walker2").transform.position;
+        Play("frames 40");
+        Assert.True(walker.position.z < -21, "back toward node 0");
+        Near(stopped, Find("Walker2").transform.position);
+        Assert.False(Get<Animator>("Walker2").GetBool(Animator.StringToHash("IsMoving")));
+        Play("call Walker2 AIAgent setPath Route\nframes 30");
+        Assert.True(Find("Walker2").transform.position.x < stopped.x);
+    }
 }
