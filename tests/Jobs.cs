@@ -274,4 +274,29 @@ public class Jobs
         Play("call Walker2 AIAgent setPath Route\nframes 30");
         Assert.True(Find("Walker2").transform.position.x < stopped.x);
     }
+
+    [Fact]
+    public void J12_EditorCallsValidatePlaceAndDraw()
+    {
+        Play(ToWorld + "call Menu/Content/#0 NarrationButton OnSelect\nframes 1\ncall Tour A(Clone) Tour OnDrawGizmosSelected");
+        Near(new Vector3(0, 2, 30), Gizmos.lineStrip[0]);
+        Play("set {0} Transform position 0,0,10\nset - Application isPlaying false\ncall Tour A(Clone) Tour OnDrawGizmosSelected", Spot);
+        Application.isPlaying = true;
+        Near(new Vector3(0, 2, 10), Gizmos.lineStrip[0]);
+
+        const string Prefab = "Tour A/Hotspot 1";
+        Play("set {0} Hotspot m_TriggerRadius 3\nset {0} Hotspot m_PaletteIndex 4\ncall {0} Hotspot OnValidate", Prefab);
+        Assert.Equal((3f, 3f), (Get<AudioSource>(Prefab).maxDistance, Get<SphereCollider>(Prefab).radius));
+        Assert.Equal(new Color(0, 0, 1), Get<Image>(Prefab + "/HotspotCanvasImg/Panel").color);
+        Play("set {0} Hotspot m_PaletteIndex 7\ncall {0} Hotspot OnValidate", Prefab);
+        Assert.Equal(new Color(0, 0, 1), Get<Image>(Prefab + "/HotspotCanvasImg/Panel").color);
+
+        var output = Play("set Tour A/Hotspot 2 Transform position 0,30,40\nset Tour A/Hotspot 3 Transform position 0,3,50\n" +
+            "call Tour A Tour PlaceHotspotsOnSurface\ncall Tour A Tour PlaceElementsAboveSurface\ncall {0} Hotspot OnDrawGizmosSelected", Prefab);
+        Assert.Contains("Cannot place hotspot Hotspot 2 (1)", output);
+        Near(new Vector3(0, 0, 50), Find("Tour A/Hotspot 3").transform.position);
+        Assert.Contains("Dist to ground: 0\nActual dist to move: 0.2", output);
+        Near(new Vector3(0, 1.7f, 30), Find(Prefab + "/HotspotCanvasText").transform.position);
+        Near(new Vector3(0, 1.08f, 30), Gizmos.wireCube.center);
+    }
 }
