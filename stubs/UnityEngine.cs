@@ -652,20 +652,21 @@ public static class Host
         }
     }
 
-    /// <summary>Calls the script's own method of that name, with the arguments it takes.</summary>
-    internal static void Send(MonoBehaviour b, string name, params object[] args)
+    /// <summary>Calls the script's own method of that name, with the arguments it takes; false if it has none.</summary>
+    internal static bool Send(MonoBehaviour b, string name, params object[] args)
     {
         var key = (b.GetType(), name, args.Length);
         if (!methods.TryGetValue(key, out var m))
             methods[key] = m = b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(x => x.Name == name && x.GetParameters().Length <= args.Length)
                 .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
-        if (m == null) return;
+        if (m == null) return false;
         try
         {
             if (m.Invoke(b, args.Take(m.GetParameters().Length).ToArray()) is IEnumerator routine) b.StartCoroutine(routine);
         }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        return true;
     }
 
     internal static Object Instantiate(Object original)
@@ -756,9 +757,10 @@ public static class Host
         foreach (var a in Live<NavMeshAgent>()) a.Tick();
         foreach (var a in Live<Animator>())
         {
-            var scripts = a.GetComponents<MonoBehaviour>().Where(b => b.live && b.GetType().GetMethod("OnAnimatorMove", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null).ToList();
-            if (scripts.Count == 0) a.transform.position = a.rootPosition;
-            scripts.ForEach(b => Send(b, "OnAnimatorMove"));
+            // A script with OnAnimatorMove applies the root motion itself.
+            var handled = false;
+            foreach (var b in a.GetComponents<MonoBehaviour>()) if (b.live) handled |= Send(b, "OnAnimatorMove");
+            if (!handled) a.transform.position = a.rootPosition;
         }
         foreach (var o in doomed.ToList()) Kill(o);
         doomed.Clear();
