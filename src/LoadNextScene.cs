@@ -19,7 +19,7 @@ public class LoadNextScene : MonoBehaviour
 
     private void Start()
     {
-        m_sceneNumber = 0;
+        m_sceneNumber = SceneManager.GetActiveScene().buildIndex;
         // A full bar is the parent's width minus 10.
         m_progressWidth = m_LoadingBar.parent.GetComponent<RectTransform>().rect.width - 10;
         m_LoadingBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0f);
@@ -79,18 +79,20 @@ public class LoadNextScene : MonoBehaviour
             m_LoadingBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, op.progress * m_progressWidth);
             yield return new WaitForSeconds(1f);
         }
+
+        m_loadCoroutine = null;
     }
 
     private void Update()
     {
-        // m_loadCoroutine is never cleared, so an instance starts at most one load.
+        // m_loadCoroutine is cleared when a load finishes, so an instance runs one load at a time.
         if (m_loadCoroutine != null) return;
 
         // Any keyboard or mouse key counts, as does any pressed control on an enabled gamepad.
         if (!Input.anyKeyDown && (Gamepad.current == null || !Gamepad.current.enabled || !Gamepad.current.IsPressed()))
             return;
 
-        if (SceneManager.sceneCount <= m_sceneNumber) return;
+        if (SceneManager.sceneCountInBuildSettings <= m_sceneNumber) return;
 
         m_Text.text = "Loading...";
         // Shows 10% at once, since the coroutine waits a frame before starting the load.

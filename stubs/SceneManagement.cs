@@ -25,7 +25,8 @@ public static class SceneManager
     static AsyncOperation loading;
 
     public static event Action<Scene, LoadSceneMode> sceneLoaded;
-    public static int sceneCount => active.handle == 0 ? 0 : 1;
+    public static int sceneCountInBuildSettings => buildList.Count;
+    public static Scene GetActiveScene() => active;
 
     /// <summary>Builds the scene, drops the old one, wakes the new one, then tells sceneLoaded.</summary>
     public static void LoadScene(int sceneBuildIndex)

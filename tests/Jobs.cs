@@ -55,15 +55,21 @@ public class Jobs
     }
 
     [Fact]
-    public void J1_AKeptLoaderTakesTheNewSceneAndLoadsOnce_PastTheLastSceneThereIsNone()
+    public void J1_AKeptLoaderTakesTheNewSceneAndLoadsAgain_PastTheLastSceneThereIsNone()
     {
         Play("set Loader LoadNextScene m_DestroyOnLoad false\n" + ToWorld + "key Space\nframes 20");
         Assert.Contains("m_sceneNumber = 1", Play("show Loader LoadNextScene m_sceneNumber"));
         Assert.True(Host.IsLive(Find("Menu")));
+        Assert.Contains("no async...", Play("frames 30\nkey Space\nframes 3"));
+    }
 
-        World.Setup();
-        SceneManager.buildList.RemoveAt(1);
-        Assert.Contains("no async...", Play("key Space\nframes 3"));
+    [Fact]
+    public void J1_ALoaderInALaterSceneLoadsTheSceneAfterIt()
+    {
+        SceneManager.buildList.Insert(0, ("Blank", () => { }));
+        SceneManager.LoadScene(1);
+        Play(ToWorld);
+        Assert.True(Host.IsLive(Find("Menu")));
     }
 
     [Fact]
