@@ -45,9 +45,10 @@ public class Hotspot : MonoBehaviour
 
         m_hotspotAudio = GetComponentInChildren<HotspotAudio>();
 
-        // Start indexes the palette directly, while OnValidate only applies a colour when the
-        // palette is set and the index is within m_Colours.
-        SetColour(m_Palette.m_Colours[m_PaletteIndex]);
+        // As in OnValidate, a colour is only applied when the palette is set and the index is
+        // within m_Colours.
+        if (m_Palette != null && m_PaletteIndex >= 0 && m_PaletteIndex < m_Palette.m_Colours.Length)
+            SetColour(m_Palette.m_Colours[m_PaletteIndex]);
 
 
         // pin text canvas -> make sure it sits in front of any image or video canvas

@@ -42,8 +42,8 @@ public class Tour : MonoBehaviour
     public bool IsComplete
     {
         get { 
-            // Index 0 never counts as complete, even with no children.
-            return ( m_currentHotspotIndex > 0 && transform.childCount <= m_currentHotspotIndex);
+            // Index 0 never counts as complete, even with no hotspots.
+            return ( m_currentHotspotIndex > 0 && m_activeHotspots <= m_currentHotspotIndex);
         }
     }
 
@@ -85,9 +85,10 @@ public class Tour : MonoBehaviour
         Vector3 offsetY = new Vector3(0, transform.GetChild(0).GetComponent<Hotspot>().m_TriggerRadius, 0);
         foreach (Transform t in transform)
         {
-            if (t.gameObject.activeInHierarchy)
+            if (t.gameObject.activeInHierarchy && !t.name.Contains("_trans"))
             {
-                // Inactive children are skipped, keeping index within the active hotspot count.
+                // Inactive and "_trans" children are skipped, keeping index within the active
+                // hotspot count.
                 m_points[index++] = t.position + offsetY;
             }
         }
@@ -192,9 +193,8 @@ public class Tour : MonoBehaviour
     {
         foreach (var hotspot in transform)
         {
-            ((Transform)hotspot).GetComponent<Hotspot>().EnsureAboveGroundElements();
-            // Only the first child is processed.
-            break;
+            if (!((Transform)hotspot).name.Contains("_trans"))
+                ((Transform)hotspot).GetComponent<Hotspot>().EnsureAboveGroundElements();
         }
     }
 
@@ -242,7 +242,7 @@ public class Tour : MonoBehaviour
 
         // Keeps the last successful path if this frame's calculation failed.
         var waypoints = m_Path.corners;
-        if (UnityEngine.Input.GetKeyDown(KeyCode.KeypadPlus) || UnityEngine.Input.GetKeyDown(KeyCode.Plus))
+        if (hit.hit && (UnityEngine.Input.GetKeyDown(KeyCode.KeypadPlus) || UnityEngine.Input.GetKeyDown(KeyCode.Plus)))
         {
             // Plus key places the player 5 units behind the hotspot's forward, facing it.
             Vector3 inFrontOf = m_currentHotspot.forward * 5;

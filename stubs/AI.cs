@@ -10,7 +10,7 @@ namespace Unity.AI.Navigation
 
 namespace UnityEngine.AI
 {
-    public struct NavMeshHit { public Vector3 position; }
+    public struct NavMeshHit { public Vector3 position; public bool hit; }
 
     public class NavMeshPath { public Vector3[] corners = new Vector3[0]; }
 
@@ -29,7 +29,7 @@ namespace UnityEngine.AI
                 best = d;
                 hit.position = new Vector3(sourcePosition.x, height, sourcePosition.z);
             }
-            return best <= maxDistance;
+            return hit.hit = best <= maxDistance;
         }
     }
 

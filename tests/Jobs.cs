@@ -148,11 +148,15 @@ public class Jobs
     }
 
     [Fact]
-    public void J3_TourBStartsAtEntranceTwoWithNoMapToShow()
+    public void J3_TourBStartsAtEntranceTwoWithNoMapToShow_NoPaletteAndATransChildAreAllowed()
     {
-        Play(ToWorld + Start + "action ShowMap\nframes 1", 1);
+        Play(ToWorld);
+        new GameObject("End_trans").transform.SetParent(Find("Tour B").transform);
+        Get<Hotspot>("Tour B/Hotspot 1").m_Palette = null;
+        Play(Start + "action ShowMap\nframes 1", 1);
         Near(new Vector3(40, 0, 20), Find("Player").transform.position);
         Assert.False(Find("MainUI/Map").activeSelf);
+        Assert.Equal(-0.2f, Find("Tour B(Clone)/Hotspot 1/HotspotCanvasText").transform.localPosition.z, 3);
     }
 
     [Fact]
@@ -302,6 +306,7 @@ public class Jobs
         Assert.Contains("Cannot place hotspot Hotspot 2 (1)", output);
         Near(new Vector3(0, 0, 50), Find("Tour A/Hotspot 3").transform.position);
         Assert.Contains("Dist to ground: 0\nActual dist to move: 0.2", output);
+        Assert.Contains("Hotspot: Hotspot 3;", output);
         Near(new Vector3(0, 1.7f, 30), Find(Prefab + "/HotspotCanvasText").transform.position);
         Near(new Vector3(0, 1.08f, 30), Gizmos.wireCube.center);
     }
