@@ -76,7 +76,7 @@ public class HotspotTrail : MonoBehaviour
     public void UpdateTrack(Vector3[] m_Path, Vector3 start)
     {
         var count = m_Path.Length;
-        var index = 0;
+        var index = 1;
         m_LineRenderer.positionCount = count;
         //Add an y displacement to the hotspot trail. This is needed when setting the start position
         var displacement = new Vector3(0, 1.15f, 0);
