@@ -81,9 +81,9 @@ public class NarrationSelection : MonoBehaviour
         // Depends on hierarchy order: child 1 is the canvas, with the image at its child 0 and the
         // text at its child 1.
         var mainCanvas = transform.GetChild(1);
-        m_DescImage = mainCanvas.transform.GetChild(0).GetComponent<Image>();
+        m_DescImage = mainCanvas.GetChild(0).GetComponent<Image>();
         m_DescImage.preserveAspect = true;
-        m_DescText = mainCanvas.transform.GetChild(1).GetComponent<TMPro.TMP_Text>();
+        m_DescText = mainCanvas.GetChild(1).GetComponent<TMPro.TMP_Text>();
 
         var index = 0;
         foreach (var tour in m_TourPrefabs)

@@ -191,10 +191,10 @@ public class Tour : MonoBehaviour
 
     public void PlaceElementsAboveSurface()
     {
-        foreach (var hotspot in transform)
+        foreach (Transform hotspot in transform)
         {
-            if (!((Transform)hotspot).name.Contains("_trans"))
-                ((Transform)hotspot).GetComponent<Hotspot>().EnsureAboveGroundElements();
+            if (!hotspot.name.Contains("_trans"))
+                hotspot.GetComponent<Hotspot>().EnsureAboveGroundElements();
         }
     }
 
@@ -228,7 +228,7 @@ public class Tour : MonoBehaviour
         }
 
         // Child order defines hotspot order, so the index is a sibling index.
-        m_currentHotspot = transform.GetChild(m_currentHotspotIndex).GetComponent<Transform>();
+        m_currentHotspot = transform.GetChild(m_currentHotspotIndex);
 
 
         // use sample position so we are always on navmesh so we can get path
@@ -240,8 +240,6 @@ public class Tour : MonoBehaviour
                 m_trail.UpdateTrack(m_Path.corners, m_agent.transform.position);
         }       
 
-        // Keeps the last successful path if this frame's calculation failed.
-        var waypoints = m_Path.corners;
         if (hit.hit && (UnityEngine.Input.GetKeyDown(KeyCode.KeypadPlus) || UnityEngine.Input.GetKeyDown(KeyCode.Plus)))
         {
             // Plus key places the player 5 units behind the hotspot's forward, facing it.
