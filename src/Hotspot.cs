@@ -82,8 +82,8 @@ public class Hotspot : MonoBehaviour
         }
         
         // disable all of the image scaling scripts because we don't want to cover the scene
-        FitCanvasToImage[] m_imageFitters = GetComponentsInChildren<FitCanvasToImage>();
-        foreach (FitCanvasToImage imgFit in m_imageFitters) {
+        FitCanvasToImage[] imageFitters = GetComponentsInChildren<FitCanvasToImage>();
+        foreach (FitCanvasToImage imgFit in imageFitters) {
             imgFit.enabled = false;
         }
     }

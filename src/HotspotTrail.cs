@@ -71,17 +71,17 @@ public class HotspotTrail : MonoBehaviour
     }
 
     /// <summary>
-    /// m_Path must be non-null, and its length sets the trail's point count.
+    /// path must be non-null, and its length sets the trail's point count.
     /// </summary>
-    public void UpdateTrack(Vector3[] m_Path, Vector3 start)
+    public void UpdateTrack(Vector3[] path, Vector3 start)
     {
-        var count = m_Path.Length;
+        var count = path.Length;
         var index = 1;
         m_LineRenderer.positionCount = count;
         //Add an y displacement to the hotspot trail. This is needed when setting the start position
         var displacement = new Vector3(0, 1.15f, 0);
         m_LineRenderer.SetPosition(0, start + displacement);
-        for (; index < count; index++) m_LineRenderer.SetPosition(index, m_Path[index] + displacement);
+        for (; index < count; index++) m_LineRenderer.SetPosition(index, path[index] + displacement);
 
         // These are sharedMaterial changes, so every renderer using this material sees them.
         m_LineRenderer.sharedMaterial.SetTextureOffset("_BaseMap", m_texOffset);

@@ -39,10 +39,10 @@ public class LoadNextScene : MonoBehaviour
         SceneManager.sceneLoaded += OnLoadScene;
     }
 
-    public void OnLoadScene(Scene arg0, LoadSceneMode loadSceneMode)
+    public void OnLoadScene(Scene scene, LoadSceneMode loadSceneMode)
     {
         // The next load uses this build index + 1.
-        m_sceneNumber = arg0.buildIndex;
+        m_sceneNumber = scene.buildIndex;
     }
 
 

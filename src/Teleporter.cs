@@ -35,11 +35,11 @@ public class Teleporter : MonoBehaviour, Interactable
 
     public void OnReady()
     {
-        Transform m_Player = GameObject.FindGameObjectWithTag("Player").transform;
+        Transform player = GameObject.FindGameObjectWithTag("Player").transform;
 
         // Warp rather than setting position, so the NavMeshAgent stays in sync with the transform.
-        m_Player.GetComponent<NavMeshAgent>().Warp(m_Target.position);
-        m_Player.rotation = m_Target.rotation;
+        player.GetComponent<NavMeshAgent>().Warp(m_Target.position);
+        player.rotation = m_Target.rotation;
         
 
         LeanTween.value(this.gameObject, 1f, 0f, 0.3f)
