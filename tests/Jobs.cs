@@ -41,7 +41,7 @@ public class Jobs
     static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"{expected} != {actual}");
 
     [Fact]
-    public void J1_AKeyLoadsTheNextScene()
+    public void AKeyLoadsTheNextScene()
     {
         Play("frames 2");
         Assert.Equal(0, Get<RectTransform>("Loader/Bar/Fill").rect.width);
@@ -55,7 +55,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J1_AKeptLoaderTakesTheNewSceneAndLoadsAgain_PastTheLastSceneThereIsNone()
+    public void AKeptLoaderTakesTheNewSceneAndLoadsAgain_PastTheLastSceneThereIsNone()
     {
         Play("set Loader LoadNextScene m_DestroyOnLoad false\n" + ToWorld + "key Space\nframes 20");
         Assert.Contains("m_sceneNumber = 1", Play("show Loader LoadNextScene m_sceneNumber"));
@@ -64,7 +64,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J1_ALoaderInALaterSceneLoadsTheSceneAfterIt()
+    public void ALoaderInALaterSceneLoadsTheSceneAfterIt()
     {
         SceneManager.buildList.Insert(0, ("Blank", () => { }));
         SceneManager.LoadScene(1);
@@ -73,7 +73,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J1_J2_AGamepadLoadsAndSelectsTheFirstTour()
+    public void AGamepadLoadsAndSelectsTheFirstTour()
     {
         Gamepad.current = new Gamepad { pressed = true };
         Play("frames 14");
@@ -82,7 +82,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J2_TheMenuPreviewsAndStartsTours()
+    public void TheMenuPreviewsAndStartsTours()
     {
         Play(ToWorld + "call Menu/Content/#1 NarrationButton OnPointerEnter\naction ShowNarrations\nframes 1");
         Assert.Equal(new[] { "Tour A", "Tour B" }, Find("Menu/Content").GetComponentsInChildren<TMP_Text>().Select(t => t.text));
@@ -103,7 +103,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J3_AGuidedTourRunsFromTheEntranceToTheEnd()
+    public void AGuidedTourRunsFromTheEntranceToTheEnd()
     {
         Play(ToWorld + "call Menu/Content/#0 NarrationButton OnSelect\nframes 6");
         var vignette = Get<Teleporter>("Tour A(Clone)").m_Vignette;
@@ -148,7 +148,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J3_TourBStartsAtEntranceTwoWithNoMapToShow_NoPaletteAndATransChildAreAllowed()
+    public void TourBStartsAtEntranceTwoWithNoMapToShow_NoPaletteAndATransChildAreAllowed()
     {
         Play(ToWorld);
         new GameObject("End_trans").transform.SetParent(Find("Tour B").transform);
@@ -160,7 +160,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J4_HotspotMediaFollowsItsButtons()
+    public void HotspotMediaFollowsItsButtons()
     {
         Play(ToWorld + Start + "call {1} HotspotAudio Play\ncall {1} HotspotAudio TogglePlay", 0, Spot);
         var audio = Get<AudioSource>(Spot);
@@ -187,7 +187,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J5_InteractingTeleportsFromThePadAndSkipsHotspots()
+    public void InteractingTeleportsFromThePadAndSkipsHotspots()
     {
         Play(ToWorld + "call Player NavMeshAgent Warp 0,0,3\ncall Player Transform LookAt 0,0,-8\naction Attack\nframes 20");
         var player = Find("Player").transform;
@@ -208,7 +208,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J6_SettingsApplyOrCancelAndAreKeptForTheNextRun()
+    public void SettingsApplyOrCancelAndAreKeptForTheNextRun()
     {
         Play(ToWorld + "hold Look 10 10\nhold Move 0 1\nframes 1\nhold Look 0 0\nhold Move 0 0");
         var player = Find("Player").transform;
@@ -237,7 +237,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J7_TheQuitDialogGivesFocusBackOrQuits()
+    public void TheQuitDialogGivesFocusBackOrQuits()
     {
         Play(ToWorld + "call Settings Toggleable Toggle\ncall Settings SettingsDialog Cancel\ncall Quit GameObject SetActive true");
         Assert.Equal(Find("Quit/Yes"), EventSystem.current.currentSelectedGameObject);
@@ -247,7 +247,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J8_J9_J10_GazeTextLightWallAndSky()
+    public void GazeTextLightWallAndSky()
     {
         Play(ToWorld + "call Player Transform LookAt -15,0,0\nframes 1");
         var gaze = Get<Text>("MainUI/Gaze");
@@ -269,7 +269,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J11_WalkersFollowTheirPaths()
+    public void WalkersFollowTheirPaths()
     {
         var output = Play(ToWorld + "frames 200");
         var walker = Find("Walker").transform;
@@ -286,7 +286,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J12_EditorCallsValidatePlaceAndDraw()
+    public void EditorCallsValidatePlaceAndDraw()
     {
         Play(ToWorld + "call Menu/Content/#0 NarrationButton OnSelect\nframes 1\ncall Tour A(Clone) Tour OnDrawGizmosSelected");
         Near(new Vector3(0, 2, 30), Gizmos.lineStrip[0]);
